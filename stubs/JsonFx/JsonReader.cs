@@ -1,0 +1,13 @@
+// Stand-in for JsonFx's JsonReader: hands on to Newtonsoft.Json.
+using Newtonsoft.Json;
+
+namespace Pathfinding.Serialization.JsonFx
+{
+	public static class JsonReader
+	{
+		public static T Deserialize<T>(string value)
+		{
+			return JsonConvert.DeserializeObject<T>(value);
+		}
+	}
+}

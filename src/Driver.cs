@@ -185,12 +185,12 @@ public partial class Driver : MonoBehaviour
 		if (!ScreenResizeHelper.isFitWidth)
 		{
 			_uDriverRootCanvasScaler.matchWidthOrHeight = 1.0f;
-			widthScreenScale = ((float)DriverConfig.GameResolutionHeight / (float)ScreenResizeHelper.height);
+			widthScreenScale = (float)DriverConfig.GameResolutionHeight / ScreenResizeHelper.height;
 		}
 		else
 		{
 			_uDriverRootCanvasScaler.matchWidthOrHeight = 0.0f;
-			widthScreenScale = ((float)DriverConfig.GameResolutionWidth / (float)ScreenResizeHelper.width);
+			widthScreenScale = (float)DriverConfig.GameResolutionWidth / ScreenResizeHelper.width;
 		}
 
 		if (_preBGTrans != null)
@@ -676,7 +676,7 @@ public partial class Driver : MonoBehaviour
 	{
 		BaseLogger.Info("加载dll");
 
-		string dllFilePath = string.Concat(DriverCommPaths.DllFilePath);
+		string dllFilePath = DriverCommPaths.DllFilePath;
 
 		bool isDllLoaded = false;
 		BaseNativeProxy.showConfirmCallback onLoadDll = null;
@@ -719,7 +719,7 @@ public partial class Driver : MonoBehaviour
 					BaseLogger.Error("DLL文件加载失败，filePath：{0}", dllFilePath);
 					BaseNativeProxy.Instance.showConfirm(
 						DriverTPHelper.I18NGetContent("Prompt"),
-						string.Format("{0}(530)", (DriverTPHelper.I18NGetContent("DLLLoadedFailedInfo"))),
+						string.Format("{0}(530)", DriverTPHelper.I18NGetContent("DLLLoadedFailedInfo")),
 						DriverTPHelper.I18NGetContent("Retry"),
 						DriverTPHelper.I18NGetContent("Exit"),
 						onLoadDll,
@@ -788,10 +788,8 @@ public partial class Driver : MonoBehaviour
 			}, null, true));
 
 		//启动UGame
-		string gameComponent = STARTGAME_NAME;
-
 		GameObject mainCamGO = Camera.main.gameObject;
-		mainCamGO.AddComponent(_assemblyCSharp.GetType(gameComponent));
+		mainCamGO.AddComponent(_assemblyCSharp.GetType(STARTGAME_NAME));
 		_assemblyCSharp = null;
 
 		yield return new WaitForEndOfFrame();

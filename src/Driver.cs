@@ -761,17 +761,17 @@ public partial class Driver : MonoBehaviour
 						AssetList assetList = tempGameStartDataPrefab.GetComponent<AssetList>();
 						if (assetList != null)
 						{
-							foreach (UnityEngine.Object go in assetList.list)
+							foreach (UnityEngine.Object asset in assetList.list)
 							{
-								if (go != null)
+								if (asset != null)
 								{
-									GameObject d = GameObject.Find(go.name);
-									if (d != null)
+									GameObject existingGO = GameObject.Find(asset.name);
+									if (existingGO != null)
 									{
-										DestroyImmediate(d);
+										DestroyImmediate(existingGO);
 									}
-									UnityEngine.Object g = Instantiate(go);
-									g.name = go.name;
+									UnityEngine.Object assetInstance = Instantiate(asset);
+									assetInstance.name = asset.name;
 								}
 							}
 						}

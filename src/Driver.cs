@@ -408,7 +408,7 @@ public partial class Driver : MonoBehaviour
 							BaseLogger.Error("下载DriverVersion成功、但写入本地失败，写入地址：{0}", localFilePath);
 							BaseNativeProxy.Instance.showConfirm(
 								DriverTPHelper.I18NGetContent("Prompt"),
-								string.Format("{0}(526)", DriverTPHelper.I18NGetContent("WriteFileFailedInfo")),
+								string.Format("{0}({1})", DriverTPHelper.I18NGetContent("WriteFileFailedInfo"), LogRespondData.RES_WRITE_FAILED),
 								DriverTPHelper.I18NGetContent("Retry"),
 								DriverTPHelper.I18NGetContent("Exit"),
 								onUpdateDriverVersionFile,
@@ -719,7 +719,7 @@ public partial class Driver : MonoBehaviour
 					BaseLogger.Error("DLL文件加载失败，filePath：{0}", dllFilePath);
 					BaseNativeProxy.Instance.showConfirm(
 						DriverTPHelper.I18NGetContent("Prompt"),
-						string.Format("{0}(530)", DriverTPHelper.I18NGetContent("DLLLoadedFailedInfo")),
+						string.Format("{0}({1})", DriverTPHelper.I18NGetContent("DLLLoadedFailedInfo"), LogRespondData.DLL_LOAD_FAILED),
 						DriverTPHelper.I18NGetContent("Retry"),
 						DriverTPHelper.I18NGetContent("Exit"),
 						onLoadDll,
